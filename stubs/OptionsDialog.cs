@@ -12,19 +12,18 @@ namespace OutlookStandIn
     public class OptionsDialog : Form, PropertyPageSite
     {
         readonly List<PropertyPage> pages = new List<PropertyPage>();
-        readonly Button buttonApply = new Button { Text = "Apply", Enabled = false };
+        readonly Button buttonApply = new Button { Name = "buttonApply", Text = "Apply", Enabled = false };
 
         public OptionsDialog(Microsoft.Office.Interop.Outlook.Application application)
         {
             Application = application;
             Text = "Options";
-            Width = 480;
-            Height = 560;
+            ClientSize = new System.Drawing.Size(500, 540);
 
             TabControl tabs = new TabControl { Dock = DockStyle.Fill };
             FlowLayoutPanel buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 36, FlowDirection = FlowDirection.RightToLeft };
-            Button buttonOK = new Button { Text = "OK" };
-            Button buttonCancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel };
+            Button buttonOK = new Button { Name = "buttonOK", Text = "OK" };
+            Button buttonCancel = new Button { Name = "buttonCancel", Text = "Cancel", DialogResult = DialogResult.Cancel };
             buttonOK.Click += (sender, e) => { ApplyPages(); DialogResult = DialogResult.OK; Close(); };
             buttonApply.Click += (sender, e) => ApplyPages();
             buttons.Controls.AddRange(new Control[] { buttonApply, buttonCancel, buttonOK });

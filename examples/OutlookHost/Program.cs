@@ -40,6 +40,16 @@ namespace OutlookHost
                 Console.WriteLine("Store: " + store.DisplayName + " (" + store.ExchangeStoreType + ")");
             }
 
+            string verb = args.Length > 0 ? args[0] : "";
+            if (verb == "options")
+            {
+                // Tools > Options: the add-in's page is there; Apply or OK writes the identities into the profile.
+                using (OptionsDialog options = new OptionsDialog(outlook))
+                {
+                    options.ShowDialog();
+                }
+            }
+
             addIn.OnBeginShutdown(ref custom);
             addIn.OnDisconnection(ext_DisconnectMode.ext_dm_HostShutdown, ref custom);
             return 0;

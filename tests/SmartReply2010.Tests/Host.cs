@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using System.Text;
 using Extensibility;
 using Microsoft.Office.Interop.Outlook;
 using Microsoft.Win32;
@@ -28,13 +30,44 @@ namespace SmartReply2010.Tests
             Alice = Profile.AddExchangeAccount(1, "alice@test.example", "Alice Smith", Dn + "alice",
                 OlExchangeStoreType.olPrimaryExchangeMailbox, "SMTP:alice@test.example", "smtp:sales@test.example");
             Bob = Profile.AddExchangeAccount(2, "bob@test.example", "Bob Jones", Dn + "bob",
-                OlExchangeStoreType.olAdditionalExchangeMailbox, "SMTP:bob@test.example");
+                OlExchangeStoreType.olAdditionalExchangeMailbox, "SMTP:bob@test.example", "smtp:jobs@test.example");
             Support = Profile.AddMailbox(Dn + "support", "Mailbox - Support Desk", OlExchangeStoreType.olExchangeMailbox, Alice);
         }
 
         public RegistryKey Accounts
         {
             get { return Registry.CurrentUser.CreateSubKey(Profile.AccountsPath); }
+        }
+
+        // An identity as the page's Apply writes it: a disabled POP3 account that sends using an Exchange account.
+        public void AddIdentity(int id, string accountName, string displayName, string email, string type, string sendUsingId)
+        {
+            using (RegistryKey accounts = Accounts)
+            {
+                using (RegistryKey identity = accounts.CreateSubKey(id.ToString("X8")))
+                {
+                    identity.SetValue("clsid", "{ED475411-B0D6-11D2-8C3B-00104B2A6676}");
+                    identity.SetValue("Is Account Disabled", 1, RegistryValueKind.DWord);
+                    identity.SetValue("Account Name", Encoding.Unicode.GetBytes(accountName + "\0"), RegistryValueKind.Binary);
+                    identity.SetValue("Display Name", Encoding.Unicode.GetBytes(displayName + "\0"), RegistryValueKind.Binary);
+                    identity.SetValue("Email", Encoding.Unicode.GetBytes(email + "\0"), RegistryValueKind.Binary);
+                    identity.SetValue("VirtualAccountType", Encoding.Unicode.GetBytes(type), RegistryValueKind.Binary);
+                    identity.SetValue("Send Using Account ID", Encoding.Unicode.GetBytes(sendUsingId), RegistryValueKind.Binary);
+                }
+                byte[] list = (byte[])accounts.GetValue(ListValue);
+                accounts.SetValue(ListValue, list.Concat(BitConverter.GetBytes(id)).ToArray(), RegistryValueKind.Binary);
+                accounts.SetValue("NextAccountID", id + 1, RegistryValueKind.DWord);
+            }
+        }
+
+        public const string ListValue = "{ED475418-B0D6-11D2-8C3B-00104B2A6676}";
+
+        public void SetReplyAddressFormat(int format)
+        {
+            using (RegistryKey accounts = Accounts)
+            {
+                accounts.SetValue("ReplyAddressFormat", format, RegistryValueKind.DWord);
+            }
         }
 
         // Outlook starts with the identities the profile holds, then loads the add-in.

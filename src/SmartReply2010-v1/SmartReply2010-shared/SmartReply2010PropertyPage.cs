@@ -139,6 +139,10 @@ namespace SmartReply2010_shared {
                     System.Reflection.Assembly.CreateQualifiedName(sysWFAssemblyName,
                                         "System.Windows.Forms.UnsafeNativeMethods")
             );
+            if (nativeType == null) {
+                propertyPageSite = FindForm() as PropertyPageSite;
+                return;
+            }
 
             Type nativeIOleObject = nativeType.GetNestedType("IOleObject");
             System.Reflection.MethodInfo methodinfo = nativeIOleObject.GetMethod("GetClientSite");
@@ -646,7 +650,7 @@ namespace SmartReply2010_shared {
                     foreach (string sSubkeyS1 in ssubkeyS1Names) {
                         Microsoft.Win32.RegistryKey regSubKeyS1a = null;
                         try {
-                            regSubKeyS1a = regSubKeyS1.OpenSubKey(sSubkeyS1);
+                            regSubKeyS1a = CU.OpenSubKey(sSubKeyS1Path + "\\" + sSubkeyS1);
                         } catch { }
 
                         if (regSubKeyS1a != null) {
@@ -1175,6 +1179,9 @@ namespace SmartReply2010_shared {
 
                 cu.ShowDialog();
 
+                if (cu.DialogResult == System.Windows.Forms.DialogResult.OK) {
+                    listView1.FocusedItem.Remove();
+                }
                 PopulateAfterEdit(cu);
 
                 cu.Dispose();
@@ -1405,10 +1412,10 @@ namespace SmartReply2010_shared {
                 if (dr == DialogResult.Yes) {
                     listView1.BeginUpdate();
 
-                    foreach (ListViewItem lvi in listView1.Items) {
-                        string s = lvi.SubItems[1].Text;
+                    for (int i = listView1.Items.Count - 1; i >= 0; i--) {
+                        string s = listView1.Items[i].SubItems[1].Text;
                         if ((s != sType4) && (s != sType5)) {
-                            lvi.Remove();
+                            listView1.Items[i].Remove();
                         }
                     }
 

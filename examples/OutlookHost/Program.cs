@@ -50,9 +50,62 @@ namespace OutlookHost
                 }
             }
 
+            else if (verb == "send" && args.Length == 3)
+            {
+                Send(session, args[1], args[2]);
+            }
+            else if (verb == "receive" && args.Length == 2)
+            {
+                Receive(session, alice, args[1]);
+            }
+
             addIn.OnBeginShutdown(ref custom);
             addIn.OnDisconnection(ext_DisconnectMode.ext_dm_HostShutdown, ref custom);
             return 0;
+        }
+
+        // A new mail in the default store's Drafts, sent with the named account (an identity is an olPop3 account).
+        static void Send(NameSpace session, string accountName, string to)
+        {
+            MailItem mail = (MailItem)session.DefaultStore.GetDefaultFolder(OlDefaultFolders.olFolderDrafts).Items.Add("IPM.Note");
+            foreach (Account account in session.Accounts)
+            {
+                if (account.DisplayName == accountName) mail.SendUsingAccount = account;
+            }
+            if (mail.SendUsingAccount == null)
+            {
+                Console.WriteLine("No account " + accountName);
+                return;
+            }
+            mail.To = to;
+            mail.Send();
+
+            MAPIFolder folder = (MAPIFolder)mail.Parent;
+            Console.WriteLine("Folder: " + (folder == null ? "(none)" : folder.Store.DisplayName + " / " + folder.Name));
+            Console.WriteLine("SendUsingAccount: " + mail.SendUsingAccount.DisplayName);
+            Console.WriteLine("SentOnBehalfOfName: " + mail.SentOnBehalfOfName);
+            foreach (Recipient recipient in mail.ReplyRecipients)
+            {
+                Console.WriteLine("Reply to: " + recipient.Name + " <" + recipient.Address + ">");
+            }
+        }
+
+        // Exchange delivers a message to Alice's Inbox; the header line names its To or CC recipient.
+        static void Receive(NameSpace session, Account owner, string headerLine)
+        {
+            MailItem mail = (MailItem)session.DefaultStore.GetDefaultFolder(OlDefaultFolders.olFolderDrafts).Items.Add("IPM.Note");
+            mail.Sent = true;
+            mail.To = owner.UserName;
+            if (headerLine.StartsWith("CC:", StringComparison.OrdinalIgnoreCase)) mail.CC = owner.UserName;
+            mail.ReceivedByName = owner.UserName;
+            mail.SendUsingAccount = owner;
+            mail.PropertyAccessor.SetProperty("http://schemas.microsoft.com/mapi/proptag/0x003F0102", Profile.EntryId(Dn + "alice"));
+            mail.PropertyAccessor.SetProperty("http://schemas.microsoft.com/mapi/proptag/0x007D001F",
+                "Received: from mail.demo.example by exchange.demo.example\r\n" + headerLine + "\r\n");
+            mail.Move(owner.DeliveryStore.GetDefaultFolder(OlDefaultFolders.olFolderInbox));
+
+            Console.WriteLine("To: " + mail.To);
+            Console.WriteLine("CC: " + mail.CC);
         }
     }
 }

@@ -1050,7 +1050,7 @@ namespace SmartReply2010_shared
 
 				if (MyReg != null)
 				{
-					try {iRet = (Int32)MyReg.GetValue("ReplyAddressFormat");} catch {}
+					try {iRet = (Int32)MyReg.GetValue("ReplyAddressFormat") - 1;} catch {}
 					if (iRet != 0 && iRet != 1) iRet = 2;
 
 					MyReg.Close();

@@ -16,12 +16,14 @@ namespace SmartReply2010.Tests
             }
         }
 
-        // The add-in's sent-item fix-up turns an on-behalf name equal to the account's user name into "Name <smtp>".
+        // A plain send from the Exchange account is not cancelled; the add-in's sent-item fix-up turns an on-behalf name equal to the account's user name into "Name <smtp>".
         static string SendAsAlice(Host host)
         {
             MailItem mail = host.NewMail(host.Alice, "carol@else.example");
             mail.SentOnBehalfOfName = "Alice Smith";
             mail.Send();
+            Assert.True(mail.Sent);
+            Assert.Same(host.Alice.DeliveryStore.GetDefaultFolder(OlDefaultFolders.olFolderSentMail), mail.Parent);
             return mail.SentOnBehalfOfName;
         }
 

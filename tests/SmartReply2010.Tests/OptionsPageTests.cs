@@ -104,13 +104,15 @@ namespace SmartReply2010.Tests
         }
 
         [Fact]
-        public void UpAndDown_MoveACustomIdentity_UpStopsUnderTheMailboxRows()
+        public void UpAndDown_MoveACustomIdentity_UpStopsUnderTheMailboxRows_ApplyKeepsTheOrder()
         {
             using (Host host = new Host())
             {
                 host.AddIdentity(3, "CUST [One]", "One", "one@test.example", "Custom address", "00000001");
                 host.AddIdentity(4, "CUST [Two]", "Two", "two@test.example", "Custom address", "00000001");
+                host.AddIdentity(5, "CUST [Three]", "Three", "three@test.example", "Custom address", "00000001");
                 host.Start();
+                string[][] saved;
                 using (OptionsPage options = new OptionsPage(host))
                 {
                     string last = options.Rows[3][0];
@@ -126,6 +128,16 @@ namespace SmartReply2010.Tests
 
                     options.Press("buttonDown");
                     Assert.Equal(last, options.Rows[3][0]);
+
+                    options.Select(4);
+                    options.Press("buttonUp");
+                    options.Press("buttonApply", OptionsPage.Answer("OK"));
+                    saved = options.Rows;
+                }
+
+                using (OptionsPage options = new OptionsPage(host))
+                {
+                    Assert.Equal(saved.Select(r => r[0]), options.Rows.Select(r => r[0]));
                 }
             }
         }

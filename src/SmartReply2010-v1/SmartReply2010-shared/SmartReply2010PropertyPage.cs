@@ -646,6 +646,7 @@ namespace SmartReply2010_shared {
 
                 if (regSubKeyS1 != null) {
                     string[] ssubkeyS1Names = regSubKeyS1.GetSubKeyNames();
+                    Array.Sort(ssubkeyS1Names, StringComparer.OrdinalIgnoreCase);
 
                     foreach (string sSubkeyS1 in ssubkeyS1Names) {
                         Microsoft.Win32.RegistryKey regSubKeyS1a = null;
@@ -1230,6 +1231,7 @@ namespace SmartReply2010_shared {
 
                 if (regSubKeyS1 != null) {
                     string[] ssubkeyS1Names = regSubKeyS1.GetSubKeyNames();
+                    Array.Sort(ssubkeyS1Names, StringComparer.OrdinalIgnoreCase);
 
                     foreach (string sSubkeyS1 in ssubkeyS1Names) {
                         Microsoft.Win32.RegistryKey regSubKeyS1a = null;

@@ -115,19 +115,19 @@ namespace SmartReply2010.Tests
                 string[][] saved;
                 using (OptionsPage options = new OptionsPage(host))
                 {
-                    string last = options.Rows[3][0];
+                    string moved = options.Rows[3][0];
                     options.Select(3);
                     options.Press("buttonUp");
-                    Assert.Equal(last, options.Rows[2][0]);
+                    Assert.Equal(moved, options.Rows[2][0]);
 
                     options.Select(2);
                     Assert.False(options.Enabled("buttonUp"));
                     options.Press("buttonUp");
-                    Assert.Equal(last, options.Rows[2][0]);
+                    Assert.Equal(moved, options.Rows[2][0]);
                     Assert.Equal(Mailboxes, options.Types.Take(2));
 
                     options.Press("buttonDown");
-                    Assert.Equal(last, options.Rows[3][0]);
+                    Assert.Equal(moved, options.Rows[3][0]);
 
                     options.Select(4);
                     options.Press("buttonUp");

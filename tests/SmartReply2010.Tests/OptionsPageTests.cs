@@ -19,6 +19,8 @@ namespace SmartReply2010.Tests
             using (Host host = new Host())
             {
                 host.AddIdentity(3, "CUST [Helpdesk]", "Help Desk", "help@test.example", "Custom address", "00000002");
+                // Its Send Using account was removed from the profile.
+                host.AddIdentity(4, "CUST [Archive]", "Archive", "archive@test.example", "Custom address", "00000009");
                 host.SetReplyAddressFormat(2);
                 host.Start();
                 using (OptionsPage options = new OptionsPage(host))
@@ -27,7 +29,8 @@ namespace SmartReply2010.Tests
                     {
                         new[] { "alice@test.example", "Primary Mbx", "Alice Smith", "alice@test.example", "alice@test.example" },
                         new[] { "bob@test.example", "Secondary Mbx", "Bob Jones", "bob@test.example", "bob@test.example" },
-                        new[] { "CUST [Helpdesk]", "Custom address", "Help Desk", "help@test.example", "bob@test.example" }
+                        new[] { "CUST [Helpdesk]", "Custom address", "Help Desk", "help@test.example", "bob@test.example" },
+                        new[] { "CUST [Archive]", "Custom address", "Archive", "archive@test.example", "" }
                     }, options.Rows);
                     Assert.True(options.Find<RadioButton>("radioAddressFormat2").Checked);
 
@@ -36,7 +39,7 @@ namespace SmartReply2010.Tests
                     Assert.Equal("Custom address", options.Find<Label>("labelType").Text);
                     Assert.Equal("help@test.example", options.Find<Label>("labelEmailAddress").Text);
                     Assert.Equal("bob@test.example", options.Find<Label>("labelSendUsingAccount").Text);
-                    Assert.Equal(new[] { true, true, true, false, false },
+                    Assert.Equal(new[] { true, true, true, false, true },
                         new[] { "buttonEdit", "buttonDel", "buttonClear", "buttonUp", "buttonDown" }.Select(options.Enabled));
 
                     options.Select(0);

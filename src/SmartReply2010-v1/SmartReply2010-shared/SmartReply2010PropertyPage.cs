@@ -677,16 +677,16 @@ namespace SmartReply2010_shared {
                                         sSendUsingAcntID = GetStrValueFromRegistry("Send Using Account ID", regSubKeyS1a);
                                     } catch { }
 
-                                    if (!string.IsNullOrEmpty(sSendUsingAcntID)) {
-                                        sSendUsing = GetExchangeAccountNameByID(sSendUsingAcntID);
-                                    }
-
                                     try {
                                         OlAccount = GetStrValueFromRegistry("Account Name", regSubKeyS1a);
                                     } catch { }
 
                                     string sVAT = GetStrValueFromRegistry("VirtualAccountType", regSubKeyS1a);
                                     string sDispName = GetStrValueFromRegistry("Display Name", regSubKeyS1a);
+
+                                    if (!string.IsNullOrEmpty(sSendUsingAcntID)) {
+                                        sSendUsing = GetExchangeAccountNameByID(sSendUsingAcntID);
+                                    }
 
                                     CreateLVString(listView1, OlAccount, sVAT, sDispName, OlFrom, sSendUsing, false);
                                 }

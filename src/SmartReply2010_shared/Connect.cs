@@ -388,7 +388,7 @@ namespace SmartReply2010_shared
 						}
 						else
 						{
-							if (string.Compare(oMailItem.SentOnBehalfOfName, 
+							if (oMailItem.SendUsingAccount != null && string.Compare(oMailItem.SentOnBehalfOfName, 
 								oMailItem.SendUsingAccount.UserName, true) == 0)
 							{
 								oMailItem.SentOnBehalfOfName = oMailItem.SendUsingAccount.UserName + 
@@ -515,6 +515,9 @@ namespace SmartReply2010_shared
 											try {sAccUN = GetStrValueFromRegistry("Display Name", MyRegSubKey);} catch {}
 											try {sVirtSendUsingAccID = GetStrValueFromRegistry("Send Using Account ID", MyRegSubKey);} catch {}
 										
+											MyRegSubKey.Close();
+											MyRegSubKey = null;
+
 											break;
 										}
 									}
@@ -592,7 +595,7 @@ namespace SmartReply2010_shared
 
 		string RemoveReceivedAs(string s)
 		{
-			string sRet = s;
+			string sRet = "";
 			if (string.IsNullOrEmpty(s))
 			{
 				s = "";
@@ -604,8 +607,8 @@ namespace SmartReply2010_shared
 				{
 					if (!v.Trim().StartsWith("Received as:", true, null))
 					{
-						if (string.IsNullOrEmpty(sRet)) sRet += ", ";
-						sRet += v;
+						if (!string.IsNullOrEmpty(sRet)) sRet += ", ";
+						sRet += v.Trim();
 					}
 				}
 			}
@@ -658,6 +661,10 @@ namespace SmartReply2010_shared
 											if (string.Compare(sAccSMTP, sSMTP, true) == 0)
 											{
 												sRet = GetStrValueFromRegistry("Send Using Account ID", MyRegSubKey).Trim();
+
+												MyRegSubKey.Close();
+												MyRegSubKey = null;
+
 												break;
 											}
 										}
@@ -1010,7 +1017,7 @@ namespace SmartReply2010_shared
 		string GetAddressFromID(string sID)
 		{
 			string sRet = "";
-			string[] sPRSentRepresentingEntryIDVals = sID.Split(new string[1] {"00"}, StringSplitOptions.RemoveEmptyEntries);
+			string[] sPRSentRepresentingEntryIDVals = System.Text.Encoding.ASCII.GetString(StringToByteArray(sID)).Split(new string[1] {"\0"}, StringSplitOptions.RemoveEmptyEntries);
 			if (sPRSentRepresentingEntryIDVals.Length > 0)
 			{
 				string Last = sPRSentRepresentingEntryIDVals[sPRSentRepresentingEntryIDVals.Length - 1].Trim();
@@ -1018,7 +1025,7 @@ namespace SmartReply2010_shared
 				
 				if (!string.IsNullOrEmpty(Last))
 				{
-					sRet = System.Text.Encoding.ASCII.GetString(StringToByteArray(Last));
+					sRet = Last;
 				}
 			}
 			

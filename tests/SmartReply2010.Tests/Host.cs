@@ -25,9 +25,9 @@ namespace SmartReply2010.Tests
         public NameSpace Session;
         public Connect AddIn;
 
-        public Host()
+        public Host(string aliceCn = "alice")
         {
-            Alice = Profile.AddExchangeAccount(1, "alice@test.example", "Alice Smith", Dn + "alice",
+            Alice = Profile.AddExchangeAccount(1, "alice@test.example", "Alice Smith", Dn + aliceCn,
                 OlExchangeStoreType.olPrimaryExchangeMailbox, "SMTP:alice@test.example", "smtp:sales@test.example");
             Bob = Profile.AddExchangeAccount(2, "bob@test.example", "Bob Jones", Dn + "bob",
                 OlExchangeStoreType.olAdditionalExchangeMailbox, "SMTP:bob@test.example", "smtp:jobs@test.example");

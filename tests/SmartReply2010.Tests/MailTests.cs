@@ -11,9 +11,9 @@ namespace SmartReply2010.Tests
         const string Named = "http://schemas.microsoft.com/mapi/id/{00062008-0000-0000-C000-000000000046}/";
 
         // A profile with identities as the page's Apply writes them, and the add-in loaded.
-        static Host Start(int replyAddressFormat = 3)
+        static Host Start(int replyAddressFormat = 3, string aliceCn = "alice")
         {
-            Host host = new Host();
+            Host host = new Host(aliceCn);
             host.AddIdentity(3, "Alice Smith <sales@test.example>", "Alice Smith", "sales@test.example", "Non-default SMTP address", "00000001");
             host.AddIdentity(4, "EX MBX [Mailbox - Support Desk]", "Mailbox - Support Desk", Host.Dn + "support", "Additional Mbx", "00000001");
             host.AddIdentity(5, "CUST [Helpdesk]", "Help Desk", "helpdesk@test.example", "Custom address", "00000002");
@@ -104,15 +104,17 @@ namespace SmartReply2010.Tests
         [InlineData("CC: Alice Smith <sales@test.example>", "Alice Smith", "Alice Smith <sales@test.example>")]
         [InlineData("To: Alice Smith <alice@test.example>", "Alice Smith <alice@test.example>", "")]
         [InlineData(null, "Alice Smith", "")]
-        public void ReceivedMail_ShowsTheIdentityThatTheHeadersName(string header, string to, string cc)
+        // A mailbox DN that ends in a character whose hex code ends in 0.
+        [InlineData("To: Alice Smith <sales@test.example>", "Alice Smith <sales@test.example>", "", "alice10")]
+        public void ReceivedMail_ShowsTheIdentityThatTheHeadersName(string header, string to, string cc, string aliceCn = "alice")
         {
-            using (Host host = Start())
+            using (Host host = Start(aliceCn: aliceCn))
             {
                 MailItem mail = host.NewMail(host.Alice, "Alice Smith");
                 mail.Sent = true;
                 mail.ReceivedByName = "Alice Smith";
                 if (header != null && header.StartsWith("CC:")) mail.CC = "Alice Smith";
-                mail.PropertyAccessor.SetProperty(Proptag + "0x003F0102", Profile.EntryId(Host.Dn + "alice"));
+                mail.PropertyAccessor.SetProperty(Proptag + "0x003F0102", Profile.EntryId(Host.Dn + aliceCn));
                 if (header != null) mail.PropertyAccessor.SetProperty(Proptag + "0x007D001F", "Received: from mx.else.example\r\n" + header + "\r\n");
 
                 mail.Move(Folder(host.Session.DefaultStore, OlDefaultFolders.olFolderInbox));

@@ -71,6 +71,11 @@ namespace SmartReply2010.Tests
                 Assert.Equal(new[] { "CUST [Night]", "CUST [Service]" }, options.Rows.Skip(2).Select(r => r[0]));
                 Assert.Equal(new[] { "CUST [Service]", "Custom address", "Service Desk", "service@test.example", "alice@test.example" }, options.Rows[3]);
 
+                // Up moves the selection to row 2; Edit takes the selected identity.
+                options.Press("buttonUp");
+                options.Press("buttonEdit", OptionsPage.Identity("Desk", "Service Desk", "service@test.example", "alice@test.example"));
+                Assert.Equal(new[] { "CUST [Night]", "CUST [Desk]" }, options.Rows.Skip(2).Select(r => r[0]));
+
                 string[][] before = options.Rows;
                 options.Press("buttonAdd", form => form.CancelButton.PerformClick());
                 options.Select(3);
@@ -148,9 +153,10 @@ namespace SmartReply2010.Tests
         [Fact]
         public void PopulateButtons_AddProxyAndDelegateMailboxRows_OnceEach()
         {
-            using (Host host = new Host().Start())
-            using (OptionsPage options = new OptionsPage(host))
+            using (Host host = new Host())
+            using (OptionsPage options = new OptionsPage(host.Start()))
             {
+                host.Profile.AddMailbox(Host.Dn + "room10", "Mailbox - Room 10", Microsoft.Office.Interop.Outlook.OlExchangeStoreType.olExchangeMailbox, host.Bob);
                 for (int press = 0; press < 2; press++)
                 {
                     options.Press("buttonAdAddresses");
@@ -161,7 +167,8 @@ namespace SmartReply2010.Tests
                 {
                     new[] { "Alice Smith <sales@test.example>", "Non-default SMTP address", "Alice Smith", "sales@test.example", "alice@test.example" },
                     new[] { "Bob Jones <jobs@test.example>", "Non-default SMTP address", "Bob Jones", "jobs@test.example", "bob@test.example" },
-                    new[] { "EX MBX [Mailbox - Support Desk]", "Additional Mbx", "Mailbox - Support Desk", Host.Dn + "support", "alice@test.example" }
+                    new[] { "EX MBX [Mailbox - Support Desk]", "Additional Mbx", "Mailbox - Support Desk", Host.Dn + "support", "alice@test.example" },
+                    new[] { "EX MBX [Mailbox - Room 10]", "Additional Mbx", "Mailbox - Room 10", Host.Dn + "room10", "bob@test.example" }
                 }, options.Rows.Skip(2));
             }
         }
@@ -172,6 +179,8 @@ namespace SmartReply2010.Tests
             using (Host host = new Host())
             {
                 host.AddIdentity(3, "CUST [Old]", "Old", "old@test.example", "Custom address", "00000001");
+                // An id past 255: its bytes 00 02 00 00 also stand across ids 1 and 2 in the account list.
+                host.AddIdentity(0x200, "CUST [Kept]", "Kept", "kept@test.example", "Custom address", "00000001");
                 host.Start();
                 using (OptionsPage options = new OptionsPage(host))
                 {
@@ -187,14 +196,16 @@ namespace SmartReply2010.Tests
                 using (RegistryKey accounts = host.Accounts)
                 {
                     Assert.Equal(1, accounts.GetValue("ReplyAddressFormat"));
-                    Assert.Equal(6, accounts.GetValue("NextAccountID"));
+                    Assert.Equal(0x204, accounts.GetValue("NextAccountID"));
                     byte[] list = (byte[])accounts.GetValue(Host.ListValue);
-                    Assert.Equal(new[] { 1, 2, 4, 5 }, Enumerable.Range(0, list.Length / 4).Select(i => BitConverter.ToInt32(list, i * 4)));
+                    Assert.Equal(new[] { 1, 2, 0x201, 0x202, 0x203 }, Enumerable.Range(0, list.Length / 4).Select(i => BitConverter.ToInt32(list, i * 4)));
                     Assert.Null(accounts.OpenSubKey("00000003"));
+                    Assert.Null(accounts.OpenSubKey("00000200"));
 
-                    Assert.Equal(new[] { "CUST [Helpdesk]", "Help Desk", "help@test.example", "Custom address", "00000002" }, Identity(accounts, "00000004"));
+                    Assert.Equal(new[] { "CUST [Kept]", "Kept", "kept@test.example", "Custom address", "00000001" }, Identity(accounts, "00000201"));
+                    Assert.Equal(new[] { "CUST [Helpdesk]", "Help Desk", "help@test.example", "Custom address", "00000002" }, Identity(accounts, "00000202"));
                     Assert.Equal(new[] { "EX MBX [Mailbox - Support Desk]", "Mailbox - Support Desk", Host.Dn + "support", "Additional Mbx", "00000001" },
-                        Identity(accounts, "00000005"));
+                        Identity(accounts, "00000203"));
                 }
             }
         }

@@ -464,14 +464,14 @@ namespace SmartReply2010_shared {
         private string GetAddressFromID(string sID) {
             string sResult = "";
 
-            string[] seps = new string[] { "00" };
-            string[] slcsID = sID.Split(seps, StringSplitOptions.RemoveEmptyEntries);
+            string[] seps = new string[] { "\0" };
+            string[] slcsID = System.Text.Encoding.ASCII.GetString(StringToByteArray(sID)).Split(seps, StringSplitOptions.RemoveEmptyEntries);
             if (slcsID.Length > 0) {
                 string sPart = slcsID[slcsID.Length - 1].Trim();
                 slcsID = null;
 
                 if (sPart.Length > 0)
-                    sResult = System.Text.Encoding.ASCII.GetString(StringToByteArray(sPart));
+                    sResult = sPart;
             }
 
             return sResult;
@@ -510,12 +510,12 @@ namespace SmartReply2010_shared {
         }
 
         private void selListViewItem1(ListView lv, ListViewItem lvi) {
-            if (lvi != null) {
-                lvi.Selected = true;
-            }
-
             foreach (ListViewItem lviS in lv.SelectedItems) {
                 lviS.Selected = false;
+            }
+
+            if (lvi != null) {
+                lvi.Selected = true;
             }
         }
 
@@ -563,7 +563,7 @@ namespace SmartReply2010_shared {
                                                     string sEmail = sInd.Substring(5).Trim();
 
                                                     string sAccName = sDN + " <" + sEmail + ">";
-                                                    sAccName.Trim();
+                                                    sAccName = sAccName.Trim();
 
                                                     CreateLVString(listView1, sAccName, sType, sDN, sEmail, objAccount.DisplayName, false);
 
@@ -749,20 +749,21 @@ namespace SmartReply2010_shared {
 
                                 if (bs8 != null) {
                                     int iLen = bs8.Length;
-                                    byte[] bsR8 = new byte[iLen - 4];
+                                    byte[] bsR8 = new byte[iLen];
                                     Int32 l32 = Convert.ToInt32(sSubkeyS1, 16);
                                     byte[] bs4 = BitConverter.GetBytes(l32);
 
                                     int k = 0;
                                     for (int i = 0; i < iLen; i++) {
 
-                                        if ((bs8[i] == bs4[0]) && (bs8[i + 1] == bs4[1]) && (bs8[i + 2] == bs4[2]) && (bs8[i + 3] == bs4[3])) {
+                                        if ((i % 4 == 0) && (i + 3 < iLen) && (bs8[i] == bs4[0]) && (bs8[i + 1] == bs4[1]) && (bs8[i + 2] == bs4[2]) && (bs8[i + 3] == bs4[3])) {
                                             i = i + 3;
                                         } else {
                                             bsR8[k] = bs8[i];
                                             k = k + 1;
                                         }
                                     }
+                                    Array.Resize(ref bsR8, k);
 
                                     try {
                                         regSubKeyS1.SetValue("{ED475418-B0D6-11D2-8C3B-00104B2A6676}", bsR8);
@@ -1138,6 +1139,7 @@ namespace SmartReply2010_shared {
         private void buttonEdit_Click(object sender, EventArgs e) {
             if (listView1.SelectedItems.Count > 0) {
                 buttonEdit.Enabled = false;
+                listView1.SelectedItems[0].Focused = true;
 
                 Form1 cu = new Form1();
                 cu.Text = "SmartReply - Edit Identity";
@@ -1315,6 +1317,7 @@ namespace SmartReply2010_shared {
 
                                 if (!string.IsNullOrEmpty(sName) && (string.Compare(sAccName, sName, true) == 0)) {
                                     sResult = sSubkeyS1;
+                                    regSubKeyS1a.Close();
                                     break;
                                 }
                             }
@@ -1365,6 +1368,7 @@ namespace SmartReply2010_shared {
                                     sResult = GetStrValueFromRegistry("Account Name", regSubKeyS1a).Trim();
                                 } catch { }
 
+                                regSubKeyS1a.Close();
                                 break;
                             }
 

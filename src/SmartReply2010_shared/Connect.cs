@@ -117,10 +117,10 @@ namespace SmartReply2010_shared
 				{
 					string sSendUsingExchangeAccID = "";
 
-					string sPR_SENT_REPRESENTING_ENTRYID_Value = oMailItem.PropertyAccessor.BinaryToString(oMailItem.PropertyAccessor.GetProperty(
+					string sPR_RECEIVED_BY_ENTRYID_Value = oMailItem.PropertyAccessor.BinaryToString(oMailItem.PropertyAccessor.GetProperty(
 						"http://schemas.microsoft.com/mapi/proptag/0x003F0102"));
 					
-					string sSentRepresentingAddress = GetAddressFromID(sPR_SENT_REPRESENTING_ENTRYID_Value);
+					string sReceivedByAddress = GetAddressFromID(sPR_RECEIVED_BY_ENTRYID_Value);
 
 					Outlook.Account oSendUsingAccount = null;
 					try {oSendUsingAccount = oMailItem.SendUsingAccount;} catch {}
@@ -150,17 +150,17 @@ namespace SmartReply2010_shared
 
 									try {sMailboxName = GetAddressFromID(oStore.StoreID);} catch {}
 
-									if (string.Compare(sMailboxName, sSentRepresentingAddress, true) == 0)
+									if (string.Compare(sMailboxName, sReceivedByAddress, true) == 0)
 									{
-										string sTheSameVirtualAccountAccUN = null;
+										string sTransportMessageHeaders = null;
 										try 
 										{
-											sTheSameVirtualAccountAccUN = oMailItem.PropertyAccessor.GetProperty(
+											sTransportMessageHeaders = oMailItem.PropertyAccessor.GetProperty(
 											"http://schemas.microsoft.com/mapi/proptag/0x007D001F").ToString();
 										}
 										catch {}
 
-										if (string.IsNullOrEmpty(sTheSameVirtualAccountAccUN)) break;
+										if (string.IsNullOrEmpty(sTransportMessageHeaders)) break;
 
 										bool bVirtualAccountFound = false;
 
@@ -182,7 +182,7 @@ namespace SmartReply2010_shared
 														sVirtAccSendUsingExchangeID, true) == 0 && 
 														sVirtAccSMTP.Contains("@"))
 													{
-														int iPos = sTheSameVirtualAccountAccUN.IndexOf(sVirtAccSMTP, 0, StringComparison.CurrentCultureIgnoreCase);
+														int iPos = sTransportMessageHeaders.IndexOf(sVirtAccSMTP, 0, StringComparison.CurrentCultureIgnoreCase);
 														if (iPos > -1)
 														{
 															// ok, find the beginning of proper line
@@ -190,11 +190,11 @@ namespace SmartReply2010_shared
 															// To: Display Name [SMTP:alias@mail.example] <user@mail.example> 
 															// \r\nTo: Other Name [SMTP:alias@mail.example] <other@mail.example> - it is valid line also
 															
-															string sProperLine = sTheSameVirtualAccountAccUN;
+															string sProperLine = sTransportMessageHeaders;
 															int j = iPos;
 															do
 															{
-																j = sTheSameVirtualAccountAccUN.LastIndexOf("\r\n", j);
+																j = sTransportMessageHeaders.LastIndexOf("\r\n", j);
 																if (j > 0 && j < sProperLine.Length - 3)
 																{
 																	if (sProperLine.Substring(j + 2, 1) != "\t")
@@ -911,14 +911,14 @@ namespace SmartReply2010_shared
 
 								if (sSendUsingExchangeAccSMTP.Contains("@"))
 								{
-									int iReplyToStylev = GetReplyAddressFormat();
+									int iReplyToStyle = GetReplyAddressFormat();
 
 									string sReplyToAddress = "[smtp:<" + sSendUsingExchangeAccSMTP + ">]";
-									if (iReplyToStylev == 0) 
+									if (iReplyToStyle == 0) 
 									{
 										sReplyToAddress = "<" + sSendUsingExchangeAccSMTP + ">";
 									}
-									else if (iReplyToStylev == 1)
+									else if (iReplyToStyle == 1)
 									{
 										sReplyToAddress = "[smtp:" + sSendUsingExchangeAccSMTP + "]";
 									}
@@ -1017,11 +1017,11 @@ namespace SmartReply2010_shared
 		string GetAddressFromID(string sID)
 		{
 			string sRet = "";
-			string[] sPRSentRepresentingEntryIDVals = System.Text.Encoding.ASCII.GetString(StringToByteArray(sID)).Split(new string[1] {"\0"}, StringSplitOptions.RemoveEmptyEntries);
-			if (sPRSentRepresentingEntryIDVals.Length > 0)
+			string[] sIDVals = System.Text.Encoding.ASCII.GetString(StringToByteArray(sID)).Split(new string[1] {"\0"}, StringSplitOptions.RemoveEmptyEntries);
+			if (sIDVals.Length > 0)
 			{
-				string Last = sPRSentRepresentingEntryIDVals[sPRSentRepresentingEntryIDVals.Length - 1].Trim();
-				sPRSentRepresentingEntryIDVals = null;
+				string Last = sIDVals[sIDVals.Length - 1].Trim();
+				sIDVals = null;
 				
 				if (!string.IsNullOrEmpty(Last))
 				{

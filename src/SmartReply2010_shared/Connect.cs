@@ -144,7 +144,7 @@ namespace SmartReply2010_shared
 								try {oExchangeStoreType = oStore.ExchangeStoreType;} catch {}
 
 								if ((oExchangeStoreType == Outlook.OlExchangeStoreType.olAdditionalExchangeMailbox || 
-									oExchangeStoreType == 0))
+									oExchangeStoreType == Outlook.OlExchangeStoreType.olPrimaryExchangeMailbox))
 								{
 									string sMailboxName = "";
 
@@ -873,7 +873,7 @@ namespace SmartReply2010_shared
 					// set machine name
 					try {oMailItem.PropertyAccessor.SetProperty(
 						"http://schemas.microsoft.com/mapi/string/{00020329-0000-0000-C000-000000000046}/OriginatorMachineName", 
-						System.Environment.MachineName.ToString());} 
+						System.Environment.MachineName);} 
 					catch {}
 
 					oMailItem.Save();

@@ -37,7 +37,7 @@ namespace SmartReply2010_shared {
         public SmartReply2010PropertyPage() {
             InitializeComponent();
 
-            this.Load += new System.EventHandler(this.UserControl1_Load);
+            this.Load += new System.EventHandler(this.SmartReply2010PropertyPage_Load);
         }
 
         #region IPropertyPage Members
@@ -116,7 +116,7 @@ namespace SmartReply2010_shared {
             propertyPageSite.OnStatusChange();
         }
 
-        private void UserControl1_Load(object sender, EventArgs e) {
+        private void SmartReply2010PropertyPage_Load(object sender, EventArgs e) {
             InitializePropertyPageSite();
 
             toolTip1.AutoPopDelay = 5000;
@@ -151,37 +151,37 @@ namespace SmartReply2010_shared {
         }
 
 
-        private void CreateHeadersAndFillListView(ListView lv) {
-            System.Windows.Forms.ColumnHeader headerxAcctName = new System.Windows.Forms.ColumnHeader();
-            headerxAcctName.Text = "Account Name";
-            headerxAcctName.Width = 200;
-            lv.Columns.Add(headerxAcctName);
+        private void CreateHeaders(ListView lv) {
+            System.Windows.Forms.ColumnHeader headerAcctName = new System.Windows.Forms.ColumnHeader();
+            headerAcctName.Text = "Account Name";
+            headerAcctName.Width = 200;
+            lv.Columns.Add(headerAcctName);
 
-            System.Windows.Forms.ColumnHeader headerxType = new System.Windows.Forms.ColumnHeader();
-            headerxType.Text = "Type";
-            headerxType.Width = 50;
-            lv.Columns.Add(headerxType);
+            System.Windows.Forms.ColumnHeader headerType = new System.Windows.Forms.ColumnHeader();
+            headerType.Text = "Type";
+            headerType.Width = 50;
+            lv.Columns.Add(headerType);
 
-            System.Windows.Forms.ColumnHeader headerxDisplayName = new System.Windows.Forms.ColumnHeader();
-            headerxDisplayName.Text = "Display Name";
-            headerxDisplayName.Width = 50;
-            lv.Columns.Add(headerxDisplayName);
+            System.Windows.Forms.ColumnHeader headerDisplayName = new System.Windows.Forms.ColumnHeader();
+            headerDisplayName.Text = "Display Name";
+            headerDisplayName.Width = 50;
+            lv.Columns.Add(headerDisplayName);
 
-            System.Windows.Forms.ColumnHeader headerxEmailAddress = new System.Windows.Forms.ColumnHeader();
-            headerxEmailAddress.Text = "E-mail Address";
-            headerxEmailAddress.Width = 50;
-            lv.Columns.Add(headerxEmailAddress);
+            System.Windows.Forms.ColumnHeader headerEmailAddress = new System.Windows.Forms.ColumnHeader();
+            headerEmailAddress.Text = "E-mail Address";
+            headerEmailAddress.Width = 50;
+            lv.Columns.Add(headerEmailAddress);
 
-            System.Windows.Forms.ColumnHeader headerxSendUsing = new System.Windows.Forms.ColumnHeader();
-            headerxSendUsing.Text = "Send Using";
-            headerxSendUsing.Width = 50;
-            lv.Columns.Add(headerxSendUsing);
+            System.Windows.Forms.ColumnHeader headerSendUsing = new System.Windows.Forms.ColumnHeader();
+            headerSendUsing.Text = "Send Using";
+            headerSendUsing.Width = 50;
+            lv.Columns.Add(headerSendUsing);
         }
 
         private void InitSub() {
             listView1.Clear();
 
-            CreateHeadersAndFillListView(listView1);
+            CreateHeaders(listView1);
 
             Microsoft.Office.Interop.Outlook.Application OlApp = null;
             try {
@@ -229,7 +229,7 @@ namespace SmartReply2010_shared {
                                                 sPrimarySmtpAddress = eUser.PrimarySmtpAddress;
                                             } catch { }
 
-                                            // Find the corr. Store1
+                                            // Find the corr. Store
                                             foreach (Store objStore in objStores) {
                                                 if (objStore != null
                                                  && string.Compare(objAccount.DeliveryStore.StoreID, objStore.StoreID, true) == 0) {
@@ -369,7 +369,7 @@ namespace SmartReply2010_shared {
                                     }
 
                                     // Find default SendUsing account
-                                    string sSendAcccountID = "";
+                                    string sSendAccountID = "";
                                     bs8 = null;
                                     try {
                                         bs8 = (byte[])regSubKeyS1.GetValue("01023d0c");
@@ -377,11 +377,11 @@ namespace SmartReply2010_shared {
 
                                     if (bs8 != null) {
                                         for (int i8 = 0; i8 < bs8.Count(); i8++) {
-                                            sSendAcccountID = sSendAcccountID + string.Format("{0:X2}", bs8[i8]);
+                                            sSendAccountID = sSendAccountID + string.Format("{0:X2}", bs8[i8]);
                                         }
                                     }
 
-                                    if (!string.IsNullOrEmpty(sSendAcccountID)) {
+                                    if (!string.IsNullOrEmpty(sSendAccountID)) {
                                         bool blnSendAccountNameFound = false;
                                         sMyMailKey = "9375CFF0413111d3B88A00104B2A6676";
 
@@ -410,7 +410,7 @@ namespace SmartReply2010_shared {
                                                             sPK = sPK + string.Format("{0:X2}", bs8[i8]);
                                                         }
 
-                                                        if (string.Compare(sPK, sSendAcccountID, true) == 0) {
+                                                        if (string.Compare(sPK, sSendAccountID, true) == 0) {
                                                             blnSendAccountNameFound = true;
                                                             OlSendUsing = GetStrValueFromRegistry("Account Name", regSubKeyS1SvcAcc);
                                                         }
@@ -465,10 +465,10 @@ namespace SmartReply2010_shared {
             string sResult = "";
 
             string[] seps = new string[] { "\0" };
-            string[] slcsID = System.Text.Encoding.ASCII.GetString(StringToByteArray(sID)).Split(seps, StringSplitOptions.RemoveEmptyEntries);
-            if (slcsID.Length > 0) {
-                string sPart = slcsID[slcsID.Length - 1].Trim();
-                slcsID = null;
+            string[] sIDVals = System.Text.Encoding.ASCII.GetString(StringToByteArray(sID)).Split(seps, StringSplitOptions.RemoveEmptyEntries);
+            if (sIDVals.Length > 0) {
+                string sPart = sIDVals[sIDVals.Length - 1].Trim();
+                sIDVals = null;
 
                 if (sPart.Length > 0)
                     sResult = sPart;
@@ -509,7 +509,7 @@ namespace SmartReply2010_shared {
             return lvi;
         }
 
-        private void selListViewItem1(ListView lv, ListViewItem lvi) {
+        private void selListViewItem(ListView lv, ListViewItem lvi) {
             foreach (ListViewItem lviS in lv.SelectedItems) {
                 lviS.Selected = false;
             }
@@ -1114,11 +1114,11 @@ namespace SmartReply2010_shared {
             cu.Activate();
             cu.textBoxEmailAddress.Text = "";
 
-            string sAccso = GetExchangeAccounts();
-            if (!string.IsNullOrEmpty(sAccso)) {
-                string[] sep = sAccso.Split('\n');
-                foreach (string uAccount in sep) {
-                    cu.comboBoxSendUsing.Items.Add(uAccount);
+            string sAccounts = GetExchangeAccounts();
+            if (!string.IsNullOrEmpty(sAccounts)) {
+                string[] sep = sAccounts.Split('\n');
+                foreach (string sAccount in sep) {
+                    cu.comboBoxSendUsing.Items.Add(sAccount);
                 }
             }
 
@@ -1153,14 +1153,14 @@ namespace SmartReply2010_shared {
                 }
 
                 bool blnSendAsAccountFound = false;
-                string sAccso = GetExchangeAccounts();
-                if (!string.IsNullOrEmpty(sAccso)) {
-                    string[] sep = sAccso.Split('\n');
-                    foreach (string uAccount in sep) {
+                string sAccounts = GetExchangeAccounts();
+                if (!string.IsNullOrEmpty(sAccounts)) {
+                    string[] sep = sAccounts.Split('\n');
+                    foreach (string sAccount in sep) {
                         if (!blnSendAsAccountFound) {
-                            blnSendAsAccountFound = (string.Compare(uAccount, listView1.FocusedItem.SubItems[4].Text, true) == 0);
+                            blnSendAsAccountFound = (string.Compare(sAccount, listView1.FocusedItem.SubItems[4].Text, true) == 0);
                         }
-                        cu.comboBoxSendUsing.Items.Add(uAccount);
+                        cu.comboBoxSendUsing.Items.Add(sAccount);
                     }
                 }
                 if (cu.comboBoxSendUsing.Items.Count > 0) {
@@ -1171,14 +1171,14 @@ namespace SmartReply2010_shared {
                     }
                 }
 
-                sAccso = listView1.FocusedItem.Text;
-                if (sAccso.StartsWith("CUST [", true, null)) {
-                    sAccso = sAccso.Substring(6);
+                sAccounts = listView1.FocusedItem.Text;
+                if (sAccounts.StartsWith("CUST [", true, null)) {
+                    sAccounts = sAccounts.Substring(6);
                 }
-                if (sAccso.EndsWith("]", true, null)) {
-                    sAccso = sAccso.Substring(0, sAccso.Length - 1);
+                if (sAccounts.EndsWith("]", true, null)) {
+                    sAccounts = sAccounts.Substring(0, sAccounts.Length - 1);
                 }
-                cu.textBoxAccountName.Text = sAccso;
+                cu.textBoxAccountName.Text = sAccounts;
 
                 cu.ShowDialog();
 

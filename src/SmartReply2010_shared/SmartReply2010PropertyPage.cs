@@ -452,10 +452,7 @@ namespace SmartReply2010_shared {
             } catch { }
 
             if (bs8 != null) {
-                string s16 = System.Text.Encoding.Unicode.GetString(bs8);
-                char[] ch2 = new char[1] { '\0' };
-
-                sResult = s16.TrimEnd(ch2);
+                sResult = System.Text.Encoding.Unicode.GetString(bs8).TrimEnd('\0');
             }
 
             return sResult.Trim();
@@ -1201,13 +1198,12 @@ namespace SmartReply2010_shared {
                 string sDisplayName = f.textBoxDisplayName.Text;
                 string sEmailAddress = f.textBoxEmailAddress.Text;
                 string sAccName = f.textBoxAccountName.Text;
-                string sSfx = "";
 
                 if (string.IsNullOrEmpty(sEmailAddress)) {
                     sEmailAddress = sDisplayName;
                 }
 
-                sAccName = "CUST [" + sAccName + sSfx + "]";
+                sAccName = "CUST [" + sAccName + "]";
 
                 CreateLVString(listView1, sAccName, sType3, sDisplayName, sEmailAddress, f.comboBoxSendUsing.Text, false);
 
